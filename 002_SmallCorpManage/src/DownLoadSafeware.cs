@@ -96,7 +96,7 @@ namespace SmallCorpManage
             {
                 //取消更新
                 File.Delete(Application.StartupPath + "\\download\\CheckDownLoad.xml");
-                RunInstall(FileSourceName, Application.StartupPath + "\\download\\");
+                RunInstall(FileSourceName, Application.StartupPath + "\\download");
                 return;
             }
 
@@ -184,7 +184,7 @@ namespace SmallCorpManage
                 File.Delete(DownFileName);
 
                 //运行安装程序
-                RunInstall(FileSourceName, Application.StartupPath + "\\download\\");
+                RunInstall(FileSourceName, Application.StartupPath + "\\download");
             }
             catch (Exception err)
             {

@@ -74,7 +74,6 @@ namespace SmallCorpManage
                 {
                     _CheckThread = new Thread(ClientUpdate);
                     _CheckThread.Start();
-                    Application.Exit();
                 }
                 else
                 {
@@ -107,7 +106,7 @@ namespace SmallCorpManage
             {
             }
             ShowDownLoadDelegate newclient = new ShowDownLoadDelegate(ShowDownLoad);
-            Invoke(newclient);
+            BeginInvoke(newclient);
         }
         /// <summary>
         /// 检测是否要下载

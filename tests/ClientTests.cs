@@ -1,0 +1,195 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+// Starts the built SmallCorpManage.exe under Mono, as the README does, from a copy whose config
+// points VersionURL at a server of the test's own, and waits for it to end.
+public class ClientTests : IDisposable
+{
+    private static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
+    private readonly byte[] package = new byte[300000];
+    private readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+    private string Download { get { return Path.Combine(dir, "download"); } }
+    private int pause; // ms between 10000-byte pieces of the package
+
+    public ClientTests()
+    {
+        new Random(7).NextBytes(package);
+        Directory.CreateDirectory(dir);
+        foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory)
+                     .Where(f => f.EndsWith("SmallCorpManage.exe") || Path.GetFileName(f).StartsWith("System.")))
+            File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+    }
+
+    public void Dispose() { Directory.Delete(dir, true); }
+
+    private static string FindRoot(string path)
+    {
+        return Directory.Exists(Path.Combine(path, "stubs")) ? path : FindRoot(Path.GetDirectoryName(path.TrimEnd('/')));
+    }
+
+    // The update server: a version file with one row (none when newVersion is null) and the package,
+    // from the Range's start when one is asked for.
+    private LoopbackServer Serve(string newVersion)
+    {
+        LoopbackServer server = null;
+        server = new LoopbackServer(c =>
+        {
+            byte[] body;
+            if (c.Request.Url.AbsolutePath == "/version.xml")
+                body = Encoding.UTF8.GetBytes(newVersion == null ? "<Software />" :
+                    "<Software><Item><Name>SmSetup</Name><Size>" + package.Length + "</Size><Address>" + server.Url +
+                    "download/</Address><NewVersion>" + newVersion + "</NewVersion></Item></Software>");
+            else
+            {
+                string range = c.Request.Headers["Range"];
+                int from = range == null ? 0 : int.Parse(range.Substring(6).TrimEnd('-'));
+                if (range != null)
+                {
+                    c.Response.StatusCode = 206;
+                    c.Response.AddHeader("Content-Range", "bytes " + from + "-" + (package.Length - 1) + "/" + package.Length);
+                }
+                body = package.Skip(from).ToArray();
+            }
+            for (int i = 0; i < body.Length; i += 10000, Thread.Sleep(pause))
+                c.Response.OutputStream.Write(body, i, Math.Min(10000, body.Length - i));
+        });
+        return server;
+    }
+
+    private string Run(string versionUrl, Action whileRunning = null)
+    {
+        string config = File.ReadAllText(Path.Combine(Root, "002_SmallCorpManage", "App.config"));
+        File.WriteAllText(Path.Combine(dir, "SmallCorpManage.exe.config"),
+            Regex.Replace(config, "(key=\"VersionURL\" value=\")[^\"]*", "${1}" + versionUrl));
+        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "SmallCorpManage.exe") + "\"")
+            { UseShellExecute = false, RedirectStandardOutput = true };
+        info.EnvironmentVariables["MONO_IOMAP"] = "all";
+        info.EnvironmentVariables["PATH"] = Path.Combine(Root, "stubs", "bin") + ":" + info.EnvironmentVariables["PATH"];
+        using (Process p = Process.Start(info))
+        {
+            Task<string> output = p.StandardOutput.ReadToEndAsync();
+            if (whileRunning != null) whileRunning();
+            bool ended = p.WaitForExit(30000);
+            if (!ended) p.Kill();
+            Assert.True(ended, "the client did not end");
+            return output.Result;
+        }
+    }
+
+    private static string Xdotool(string args)
+    {
+        var info = new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true };
+        using (Process p = Process.Start(info)) return p.StandardOutput.ReadToEnd().Trim();
+    }
+
+    // The shown window or control whose X window bears this text.
+    private static string Window(string text)
+    {
+        return Xdotool("search --onlyvisible --name .").Split('\n').FirstOrDefault(id => Xdotool("getwindowname " + id) == text);
+    }
+
+    // Waits until the download has begun, then clicks the button.
+    private void Click(string button)
+    {
+        string partial = Path.Combine(Download, "SmSetup.Ctrip");
+        for (int i = 0; i < 100 && !(File.Exists(partial) && new FileInfo(partial).Length > 0); i++) Thread.Sleep(100);
+        Xdotool("mousemove --window " + Window(button) + " 5 5 click 1");
+    }
+
+    private string Installed { get { return "installing " + Path.Combine(Download, "SmSetup.msi") + " (" + package.Length + " bytes)"; } }
+
+    [Fact]
+    public void Without_an_answer_the_splash_closes_itself_and_the_program_ends()
+    {
+        var watch = Stopwatch.StartNew();
+        Run("http://127.0.0.1:" + LoopbackServer.FreePort() + "/version.xml");
+        Assert.True(watch.ElapsedMilliseconds >= 2000);
+        Assert.False(Directory.Exists(Download));
+    }
+
+    [Fact]
+    public void The_same_version_or_a_version_file_with_no_rows_ends_without_a_download()
+    {
+        foreach (string version in new[] { "1.0.0.0", null })
+            using (LoopbackServer server = Serve(version))
+            {
+                Run(server.Url + "version.xml");
+                Assert.Equal(new[] { "/version.xml " }, server.Requests);
+                Assert.False(Directory.Exists(Download));
+            }
+    }
+
+    [Fact]
+    public void A_newer_version_is_downloaded_marked_and_handed_to_the_installer()
+    {
+        using (LoopbackServer server = Serve("1.0.0.1"))
+        {
+            string output = Run(server.Url + "version.xml");
+            Assert.Equal(package, File.ReadAllBytes(Path.Combine(Download, "SmSetup.msi")));
+            Assert.Contains("<status>T</status>", File.ReadAllText(Path.Combine(Download, "CheckDownLoad.xml")));
+            Assert.False(File.Exists(Path.Combine(Download, "SmSetup.Ctrip")));
+            Assert.Contains(Installed, output);
+        }
+    }
+
+    [Fact]
+    public void A_partial_download_is_resumed_from_its_length()
+    {
+        Directory.CreateDirectory(Download);
+        File.WriteAllBytes(Path.Combine(Download, "SmSetup.Ctrip"), package.Take(100000).ToArray());
+        using (LoopbackServer server = Serve("1.0.0.1"))
+        {
+            Assert.Contains(Installed, Run(server.Url + "version.xml"));
+            Assert.Contains("/download/1/SmSetup.msi bytes=100000-", server.Requests);
+            Assert.Equal(package, File.ReadAllBytes(Path.Combine(Download, "SmSetup.msi")));
+        }
+    }
+
+    [Fact]
+    public void An_already_downloaded_package_is_installed_without_a_download()
+    {
+        Directory.CreateDirectory(Download);
+        File.WriteAllBytes(Path.Combine(Download, "SmSetup.msi"), package);
+        File.WriteAllText(Path.Combine(Download, "CheckDownLoad.xml"), "<CheckDownLoad>\n<status>T</status>\n</CheckDownLoad>\n");
+        using (LoopbackServer server = Serve("1.0.0.1"))
+        {
+            Assert.Contains(Installed, Run(server.Url + "version.xml"));
+            Assert.Equal(new[] { "/version.xml " }, server.Requests);
+            Assert.False(File.Exists(Path.Combine(Download, "CheckDownLoad.xml")));
+        }
+    }
+
+    [Fact]
+    public void Minimise_hides_the_window_and_cancel_exits_leaving_the_partial_file()
+    {
+        pause = 100;
+        using (LoopbackServer server = Serve("1.0.0.1"))
+        {
+            bool hidden = false;
+            string output = Run(server.Url + "version.xml", () =>
+            {
+                Click("最小化到任务栏");
+                Thread.Sleep(500);
+                hidden = Window("客户端更新") == null;
+            });
+            Assert.True(hidden);
+            Assert.Contains(Installed, output);
+
+            Directory.Delete(Download, true);
+            output = Run(server.Url + "version.xml", () => Click("取消"));
+            byte[] partial = File.ReadAllBytes(Path.Combine(Download, "SmSetup.Ctrip"));
+            Assert.InRange(partial.Length, 1, package.Length - 1);
+            Assert.Equal(package.Take(partial.Length), partial);
+            Assert.False(File.Exists(Path.Combine(Download, "SmSetup.msi")));
+            Assert.DoesNotContain("installing", output);
+        }
+    }
+}
