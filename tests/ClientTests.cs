@@ -37,7 +37,7 @@ public class ClientTests : IDisposable
 
     // The update server: a version file with one row (none when newVersion is null) and the package,
     // from the Range's start when one is asked for.
-    private LoopbackServer Serve(string newVersion)
+    private LoopbackServer Serve(string newVersion, string address = null)
     {
         LoopbackServer server = null;
         server = new LoopbackServer(c =>
@@ -45,7 +45,7 @@ public class ClientTests : IDisposable
             byte[] body;
             if (c.Request.Url.AbsolutePath == "/version.xml")
                 body = Encoding.UTF8.GetBytes(newVersion == null ? "<Software />" :
-                    "<Software><Item><Name>SmSetup</Name><Size>" + package.Length + "</Size><Address>" + server.Url +
+                    "<Software><Item><Name>SmSetup</Name><Size>" + package.Length + "</Size><Address>" + (address ?? server.Url) +
                     "download/</Address><NewVersion>" + newVersion + "</NewVersion></Item></Software>");
             else
             {
@@ -189,6 +189,23 @@ public class ClientTests : IDisposable
             Assert.InRange(partial.Length, 1, package.Length - 1);
             Assert.Equal(package.Take(partial.Length), partial);
             Assert.False(File.Exists(Path.Combine(Download, "SmSetup.msi")));
+            Assert.DoesNotContain("installing", output);
+        }
+    }
+
+    [Fact]
+    public void A_failed_download_shows_the_error_and_ends()
+    {
+        // The package's address is one where nothing listens.
+        using (LoopbackServer server = Serve("1.0.0.1", "http://127.0.0.1:" + LoopbackServer.FreePort() + "/"))
+        {
+            string box = null;
+            string output = Run(server.Url + "version.xml", () =>
+            {
+                for (int i = 0; i < 100 && (box = Window("OK")) == null; i++) Thread.Sleep(100);
+                Xdotool("mousemove --window " + box + " 5 5 click 1");
+            });
+            Assert.NotNull(box);
             Assert.DoesNotContain("installing", output);
         }
     }
