@@ -9,6 +9,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
+// One test at a time: the tests start processes and windows.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // Starts the built SmallCorpManage.exe under Mono, as the README does, from a copy whose config
 // points VersionURL at a server of the test's own, and waits for it to end.
 public class ClientTests : IDisposable

@@ -12,6 +12,9 @@ namespace SmallCorpManage
         static void Main()
         {
             Application.Run(new SplashForm());
+            // Ends the process as Windows does, with the download thread still running: on return
+            // from Main, Mono would abort it, and its catch would show an error box on cancel.
+            Environment.Exit(0);
         }
     }
 }
