@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Net;
 using System.Text;
 using SmallCorpManage;
@@ -46,5 +50,24 @@ public class HttpWebRequestHelperTests
             Assert.Equal("", HttpWebRequestHelper.GetXMLurl(server.Url, null, "GB2312", null));
         }
         Assert.Null(HttpWebRequestHelper.GetXMLurl("http://127.0.0.1:" + LoopbackServer.FreePort() + "/", null, "GB2312", null, 2000));
+    }
+
+    [Fact]
+    public void A_post_to_a_server_that_does_not_take_the_connection_keeps_to_the_timeout()
+    {
+        // A listener whose backlog is full: the system drops further connection attempts.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start(1);
+        var waiting = new List<TcpClient>();
+        for (int i = 0; i < 4; i++)
+        {
+            waiting.Add(new TcpClient());
+            waiting[i].ConnectAsync(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+        }
+        Task post = Task.Run(() => HttpWebRequestHelper.GetXMLurl("http://" + listener.LocalEndpoint + "/", "a=1", "GB2312", null, 1000));
+        bool ended = post.ContinueWith(t => { }).Wait(15000);
+        waiting.ForEach(c => c.Close());
+        listener.Stop();
+        Assert.True(ended, "the post waited past its timeout");
     }
 }

@@ -43,6 +43,7 @@ namespace SmallCorpManage
             req.AllowAutoRedirect = true;
             req.UserAgent = ".NET CLR 2.0.50727 (MSIE 6.0; MSIE 7.0;MSIE 8.0;Windows NT 5.2; SV1; .NET CLR 1.1.4322; Mozilla/4.0)";
             req.KeepAlive = false;
+            req.Timeout = timeout;
             if (cookieContainer != null)
             {
                 req.CookieContainer = cookieContainer;
@@ -79,7 +80,6 @@ namespace SmallCorpManage
             }
 
             string text = string.Empty;
-            req.Timeout = timeout;
 
             HttpWebResponse respon = null;
 
