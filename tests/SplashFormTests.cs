@@ -14,6 +14,10 @@ public class SplashFormTests
         Assert.True(Form.VersionCheck("1.4.25.1332", "1.4.25.1333"));
         Assert.False(Form.VersionCheck("1.4.25.1332", "1.4.25.1332"));
         Assert.False(Form.VersionCheck("1.4.25.1332", "1.4.25.1331"));
+        // Each part counts as a number of its own, however many digits the parts have.
+        Assert.True(Form.VersionCheck("1.0.10.0", "1.1.0.0"));
+        Assert.True(Form.VersionCheck("1.0.0.0", "1.1"));
+        Assert.True(Form.VersionCheck("1.0.0.0", "2026.12.18.1200"));
     }
 
     [Fact]

@@ -120,10 +120,10 @@ namespace SmallCorpManage
 
             try
             {
-                int intLocalVersion = int.Parse(LocalVersion.Replace(".", string.Empty));
-                int intServerVersion = int.Parse(ServerVersion.Replace(".", string.Empty));
+                Version localVersion = new Version(LocalVersion);
+                Version serverVersion = new Version(ServerVersion);
 
-                if (intServerVersion > intLocalVersion)
+                if (serverVersion > localVersion)
                 {
                     bCheck = true;
                 }
