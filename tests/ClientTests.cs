@@ -137,7 +137,7 @@ public class ClientTests : IDisposable
         {
             string output = Run(server.Url + "version.xml");
             Assert.Equal(package, File.ReadAllBytes(Path.Combine(Download, "SmSetup.msi")));
-            Assert.Contains("<status>T</status>", File.ReadAllText(Path.Combine(Download, "CheckDownLoad.xml")));
+            Assert.Contains("<status>T</status>" + Environment.NewLine + "<version>1.0.0.1</version>", File.ReadAllText(Path.Combine(Download, "CheckDownLoad.xml")));
             Assert.False(File.Exists(Path.Combine(Download, "SmSetup.Ctrip")));
             Assert.Contains(Installed, output);
         }
@@ -157,17 +157,27 @@ public class ClientTests : IDisposable
     }
 
     [Fact]
-    public void An_already_downloaded_package_is_installed_without_a_download()
+    public void An_already_downloaded_package_is_installed_without_a_download_unless_it_is_older()
     {
+        string marker = Path.Combine(Download, "CheckDownLoad.xml");
         Directory.CreateDirectory(Download);
         File.WriteAllBytes(Path.Combine(Download, "SmSetup.msi"), package);
-        File.WriteAllText(Path.Combine(Download, "CheckDownLoad.xml"), "<CheckDownLoad>\n<status>T</status>\n</CheckDownLoad>\n");
+        File.WriteAllText(marker, "<CheckDownLoad>\n<status>T</status>\n<version>1.0.0.1</version>\n</CheckDownLoad>\n");
         using (LoopbackServer server = Serve("1.0.0.1"))
         {
             Assert.Contains(Installed, Run(server.Url + "version.xml"));
             Assert.Equal(new[] { "/version.xml " }, server.Requests);
-            Assert.False(File.Exists(Path.Combine(Download, "CheckDownLoad.xml")));
+            Assert.False(File.Exists(marker));
         }
+        // The marker of an earlier update, with its version or without one, and a newer version offered.
+        foreach (string earlier in new[] { "<version>1.0.0.1</version>\n", "" })
+            using (LoopbackServer server = Serve("1.0.0.2"))
+            {
+                File.WriteAllBytes(Path.Combine(Download, "SmSetup.msi"), new byte[10]);
+                File.WriteAllText(marker, "<CheckDownLoad>\n<status>T</status>\n" + earlier + "</CheckDownLoad>\n");
+                Assert.Contains(Installed, Run(server.Url + "version.xml"));
+                Assert.Contains("/download/1/SmSetup.msi ", server.Requests);
+            }
     }
 
     [Fact]

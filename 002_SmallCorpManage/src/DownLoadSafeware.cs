@@ -261,6 +261,7 @@ namespace SmallCorpManage
             StreamWriter sw = new StreamWriter(fs, Encoding.GetEncoding("utf-8"));
             sw.WriteLine("<CheckDownLoad>");
             sw.WriteLine("<status>{0}</status>", "T");
+            sw.WriteLine("<version>{0}</version>", Entity.Version);
             sw.WriteLine("</CheckDownLoad>");
             sw.Close();
             sw.Dispose();
@@ -284,7 +285,8 @@ namespace SmallCorpManage
                 XmlTextReader xmlReader = new XmlTextReader(sr1);
                 xmlReader.XmlResolver = null;
                 ds.ReadXml(xmlReader);
-                if (ds.Tables[0].Rows[0]["status"].ToString() == "T")
+                if (ds.Tables[0].Rows[0]["status"].ToString() == "T" && ds.Tables[0].Columns.Contains("version")
+                    && ds.Tables[0].Rows[0]["version"].ToString() == Entity.Version)
                 {
                     return true;
                 }
