@@ -107,6 +107,15 @@ public class ClientTests : IDisposable
         Xdotool("mousemove --window " + Window(button) + " 5 5 click 1");
     }
 
+    // Waits up to 10 s for a message box and clicks its OK; null when none shows.
+    private static string CloseBox()
+    {
+        string box = null;
+        for (int i = 0; i < 100 && (box = Window("OK")) == null; i++) Thread.Sleep(100);
+        if (box != null) Xdotool("mousemove --window " + box + " 5 5 click 1");
+        return box;
+    }
+
     private string Installed { get { return "installing " + Path.Combine(Download, "SmSetup.msi") + " (" + package.Length + " bytes)"; } }
 
     [Fact]
@@ -119,15 +128,21 @@ public class ClientTests : IDisposable
     }
 
     [Fact]
-    public void The_same_version_or_a_version_file_with_no_rows_ends_without_a_download()
+    public void The_same_version_ends_without_a_download_and_a_version_file_with_no_rows_shows_why()
     {
-        foreach (string version in new[] { "1.0.0.0", null })
-            using (LoopbackServer server = Serve(version))
-            {
-                Run(server.Url + "version.xml");
-                Assert.Equal(new[] { "/version.xml " }, server.Requests);
-                Assert.False(Directory.Exists(Download));
-            }
+        using (LoopbackServer server = Serve("1.0.0.0"))
+        {
+            Run(server.Url + "version.xml");
+            Assert.Equal(new[] { "/version.xml " }, server.Requests);
+        }
+        using (LoopbackServer server = Serve(null))
+        {
+            string box = null;
+            Run(server.Url + "version.xml", () => box = CloseBox());
+            Assert.NotNull(box);
+            Assert.Equal(new[] { "/version.xml " }, server.Requests);
+        }
+        Assert.False(Directory.Exists(Download));
     }
 
     [Fact]
@@ -213,11 +228,7 @@ public class ClientTests : IDisposable
         using (LoopbackServer server = Serve("1.0.0.1", "http://127.0.0.1:" + LoopbackServer.FreePort() + "/"))
         {
             string box = null;
-            string output = Run(server.Url + "version.xml", () =>
-            {
-                for (int i = 0; i < 100 && (box = Window("OK")) == null; i++) Thread.Sleep(100);
-                Xdotool("mousemove --window " + box + " 5 5 click 1");
-            });
+            string output = Run(server.Url + "version.xml", () => box = CloseBox());
             Assert.NotNull(box);
             Assert.DoesNotContain("installing", output);
         }

@@ -88,8 +88,8 @@ namespace SmallCorpManage
                 if (err_msg == "")
                 {
                     err_msg = "更新服务器没有响应。请稍后重新启动客户端。";
-                    MessageBox.Show(err_msg);
                 }
+                MessageBox.Show(err_msg);
                 Application.Exit();
             }
         }
