@@ -145,7 +145,7 @@ namespace SmallCorpManage
                     BarDownload.Invoke(newvalue, int.Parse(fs.Length.ToString()));
                     //剩余时间计算=剩余文件大小/平均速度,
                     TimeSpan span = DateTime.Now.Subtract(timebegin);
-                    int span_secend = span.Seconds + span.Minutes * 60 + span.Hours * 60 * 60 + span.Days * 12 * 60 * 60;
+                    int span_secend = span.Seconds + span.Minutes * 60 + span.Hours * 60 * 60 + span.Days * 24 * 60 * 60;
 
                     if (span_secend != 0)
                     {
