@@ -102,8 +102,7 @@ public class ClientTests : IDisposable
     // Waits until the download has begun, then clicks the button.
     private void Click(string button)
     {
-        string partial = Path.Combine(Download, "SmSetup.Ctrip");
-        for (int i = 0; i < 100 && !(File.Exists(partial) && new FileInfo(partial).Length > 0); i++) Thread.Sleep(100);
+        for (int i = 0; i < 100 && !(File.Exists(Partial) && new FileInfo(Partial).Length > 0); i++) Thread.Sleep(100);
         Xdotool("mousemove --window " + Window(button) + " 5 5 click 1");
     }
 
@@ -115,6 +114,8 @@ public class ClientTests : IDisposable
         if (box != null) Xdotool("mousemove --window " + box + " 5 5 click 1");
         return box;
     }
+
+    private string Partial { get { return Path.Combine(Download, "SmSetup.1.0.0.1.Ctrip"); } }
 
     private string Installed { get { return "installing " + Path.Combine(Download, "SmSetup.msi") + " (" + package.Length + " bytes)"; } }
 
@@ -153,7 +154,7 @@ public class ClientTests : IDisposable
             string output = Run(server.Url + "version.xml");
             Assert.Equal(package, File.ReadAllBytes(Path.Combine(Download, "SmSetup.msi")));
             Assert.Contains("<status>T</status>" + Environment.NewLine + "<version>1.0.0.1</version>", File.ReadAllText(Path.Combine(Download, "CheckDownLoad.xml")));
-            Assert.False(File.Exists(Path.Combine(Download, "SmSetup.Ctrip")));
+            Assert.False(File.Exists(Partial));
             Assert.Contains(Installed, output);
         }
     }
@@ -162,7 +163,7 @@ public class ClientTests : IDisposable
     public void A_partial_download_is_resumed_from_its_length()
     {
         Directory.CreateDirectory(Download);
-        File.WriteAllBytes(Path.Combine(Download, "SmSetup.Ctrip"), package.Take(100000).ToArray());
+        File.WriteAllBytes(Partial, package.Take(100000).ToArray());
         using (LoopbackServer server = Serve("1.0.0.1"))
         {
             Assert.Contains(Installed, Run(server.Url + "version.xml"));
@@ -196,7 +197,7 @@ public class ClientTests : IDisposable
     }
 
     [Fact]
-    public void Minimise_hides_the_window_and_cancel_exits_leaving_the_partial_file()
+    public void Minimise_hides_the_window_and_cancel_exits_leaving_the_partial_file_of_that_version()
     {
         pause = 100;
         using (LoopbackServer server = Serve("1.0.0.1"))
@@ -213,11 +214,19 @@ public class ClientTests : IDisposable
 
             Directory.Delete(Download, true);
             output = Run(server.Url + "version.xml", () => Click("取消"));
-            byte[] partial = File.ReadAllBytes(Path.Combine(Download, "SmSetup.Ctrip"));
+            byte[] partial = File.ReadAllBytes(Partial);
             Assert.InRange(partial.Length, 1, package.Length - 1);
             Assert.Equal(package.Take(partial.Length), partial);
             Assert.False(File.Exists(Path.Combine(Download, "SmSetup.msi")));
             Assert.DoesNotContain("installing", output);
+        }
+        // A newer version, with another package, is downloaded whole, not continued from that file.
+        pause = 0;
+        new Random(8).NextBytes(package);
+        using (LoopbackServer server = Serve("1.0.0.2"))
+        {
+            Assert.Contains(Installed, Run(server.Url + "version.xml"));
+            Assert.Equal(package, File.ReadAllBytes(Path.Combine(Download, "SmSetup.msi")));
         }
     }
 

@@ -88,7 +88,7 @@ namespace SmallCorpManage
             }
 
             string FileSourceName = Entity.DownLoadUrl.Substring(Entity.DownLoadUrl.LastIndexOf('/') + 1);
-            string FileName = FileSourceName.Substring(0, FileSourceName.LastIndexOf('.')+1) +  "Ctrip";
+            string FileName = FileSourceName.Substring(0, FileSourceName.LastIndexOf('.')+1) + Entity.Version + ".Ctrip";
             string DownFileName = Application.StartupPath + "\\download\\" + FileName;
             string SourceFileName = Application.StartupPath + "\\download\\" + FileSourceName;
 
