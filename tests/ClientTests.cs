@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -99,11 +100,13 @@ public class ClientTests : IDisposable
         return Xdotool("search --onlyvisible --name .").Split('\n').FirstOrDefault(id => Xdotool("getwindowname " + id) == text);
     }
 
-    // Waits until the download has begun, then clicks the button.
+    // Waits until the download has begun and the button shows, then clicks it.
     private void Click(string button)
     {
+        string id = null;
         for (int i = 0; i < 100 && !(File.Exists(Partial) && new FileInfo(Partial).Length > 0); i++) Thread.Sleep(100);
-        Xdotool("mousemove --window " + Window(button) + " 5 5 click 1");
+        for (int i = 0; i < 100 && (id = Window(button)) == null; i++) Thread.Sleep(100);
+        Xdotool("mousemove --window " + id + " 5 5 click 1");
     }
 
     // Waits up to 10 s for a message box and clicks its OK; null when none shows.
@@ -233,8 +236,11 @@ public class ClientTests : IDisposable
     [Fact]
     public void A_failed_download_shows_the_error_and_ends()
     {
-        // The package's address is one where nothing listens.
-        using (LoopbackServer server = Serve("1.0.0.1", "http://127.0.0.1:" + LoopbackServer.FreePort() + "/"))
+        // The package's address is a port that is taken but not listened on.
+        var taken = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        taken.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        using (taken)
+        using (LoopbackServer server = Serve("1.0.0.1", "http://" + taken.LocalEndPoint + "/"))
         {
             string box = null;
             string output = Run(server.Url + "version.xml", () => box = CloseBox());
