@@ -100,22 +100,20 @@ public class ClientTests : IDisposable
         return Xdotool("search --onlyvisible --name .").Split('\n').FirstOrDefault(id => Xdotool("getwindowname " + id) == text);
     }
 
-    // Waits until the download has begun and the button shows, then clicks it.
+    // Waits until the download has begun, then clicks the button.
     private void Click(string button)
     {
-        string id = null;
         for (int i = 0; i < 100 && !(File.Exists(Partial) && new FileInfo(Partial).Length > 0); i++) Thread.Sleep(100);
-        for (int i = 0; i < 100 && (id = Window(button)) == null; i++) Thread.Sleep(100);
-        Xdotool("mousemove --window " + id + " 5 5 click 1");
+        ClickWhenShown(button);
     }
 
-    // Waits up to 10 s for a message box and clicks its OK; null when none shows.
-    private static string CloseBox()
+    // Waits up to 10 s for the window or control with this text and clicks it; null when none shows.
+    private static string ClickWhenShown(string text)
     {
-        string box = null;
-        for (int i = 0; i < 100 && (box = Window("OK")) == null; i++) Thread.Sleep(100);
-        if (box != null) Xdotool("mousemove --window " + box + " 5 5 click 1");
-        return box;
+        string id = null;
+        for (int i = 0; i < 100 && (id = Window(text)) == null; i++) Thread.Sleep(100);
+        if (id != null) Xdotool("mousemove --window " + id + " 5 5 click 1");
+        return id;
     }
 
     private string Partial { get { return Path.Combine(Download, "SmSetup.1.0.0.1.Ctrip"); } }
@@ -142,7 +140,7 @@ public class ClientTests : IDisposable
         using (LoopbackServer server = Serve(null))
         {
             string box = null;
-            Run(server.Url + "version.xml", () => box = CloseBox());
+            Run(server.Url + "version.xml", () => box = ClickWhenShown("OK"));
             Assert.NotNull(box);
             Assert.Equal(new[] { "/version.xml " }, server.Requests);
         }
@@ -243,7 +241,7 @@ public class ClientTests : IDisposable
         using (LoopbackServer server = Serve("1.0.0.1", "http://" + taken.LocalEndPoint + "/"))
         {
             string box = null;
-            string output = Run(server.Url + "version.xml", () => box = CloseBox());
+            string output = Run(server.Url + "version.xml", () => box = ClickWhenShown("OK"));
             Assert.NotNull(box);
             Assert.DoesNotContain("installing", output);
         }
