@@ -38,7 +38,7 @@ namespace SmallCorpManage
         /// <returns></returns>
         public static string GetXMLurl(string url, string post, string charset, CookieContainer cookieContainer, int timeout)
         {
-            bool flag = false;
+            bool isOk = false;
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.AllowAutoRedirect = true;
             req.UserAgent = ".NET CLR 2.0.50727 (MSIE 6.0; MSIE 7.0;MSIE 8.0;Windows NT 5.2; SV1; .NET CLR 1.1.4322; Mozilla/4.0)";
@@ -54,14 +54,14 @@ namespace SmallCorpManage
                 //post方法的参数连接
                 req.Method = "POST";
                 // The text is encoded once into memory only to count its bytes, so ContentLength
-                // matches the bytes written at 225 in any charset.
-                MemoryStream stream1 = new MemoryStream();
-                StreamWriter writer1 = new StreamWriter(stream1, Encoding.GetEncoding(charset));
-                writer1.Write(post);
-                writer1.Flush();
-                long length = stream1.Length;
-                writer1.Close();
-                stream1.Close();
+                // matches the bytes written below in any charset.
+                MemoryStream countStream = new MemoryStream();
+                StreamWriter countWriter = new StreamWriter(countStream, Encoding.GetEncoding(charset));
+                countWriter.Write(post);
+                countWriter.Flush();
+                long length = countStream.Length;
+                countWriter.Close();
+                countStream.Close();
                 req.ContentType = "application/x-www-form-urlencoded";
                 req.ContentLength = length;
                 // This call is outside the try, so its exceptions reach the caller instead of
@@ -81,24 +81,24 @@ namespace SmallCorpManage
 
             string text = string.Empty;
 
-            HttpWebResponse respon = null;
+            HttpWebResponse response = null;
 
 
             try
             {
-                respon = (HttpWebResponse)req.GetResponse();
-                flag = true;
+                response = (HttpWebResponse)req.GetResponse();
+                isOk = true;
                 // A successful non-200 status skips the read and returns the empty text.
-                if (respon.StatusCode != HttpStatusCode.OK) { flag = false; }
+                if (response.StatusCode != HttpStatusCode.OK) { isOk = false; }
 
-                if (flag)
+                if (isOk)
                 {
-                    Stream stream2 = respon.GetResponseStream();
+                    Stream responseStream = response.GetResponseStream();
                     // The reply is decoded with the caller's charset; the response's own encoding
                     // header is not used.
-                    StreamReader reader1 = new StreamReader(stream2, Encoding.GetEncoding(charset));
-                    text = reader1.ReadToEnd();
-                    reader1.Close();
+                    StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding(charset));
+                    text = reader.ReadToEnd();
+                    reader.Close();
                 }
 
             }
@@ -109,8 +109,8 @@ namespace SmallCorpManage
             }
             finally
             {
-                if (respon != null)
-                    respon.Close();
+                if (response != null)
+                    response.Close();
             }
 
 
