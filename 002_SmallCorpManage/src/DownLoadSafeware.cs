@@ -61,15 +61,13 @@ namespace SmallCorpManage
         private delegate void BarValueDelegate(long value);
         private void BarValue(long value)
         {
-            int newvalue = int.Parse(Convert.ToString(value / 10000));
-            this.BarDownload.Value = newvalue;
+            this.BarDownload.Value = Convert.ToInt32(value / 10000);
         }
 
         private delegate void BarMaxValueDelegate(long value);
         private void BarMaxValue(long value)
         {
-            int newvalue = int.Parse(Convert.ToString(value / 10000));
-            this.BarDownload.Maximum = newvalue;
+            this.BarDownload.Maximum = Convert.ToInt32(value / 10000);
 
         }
 
@@ -79,7 +77,7 @@ namespace SmallCorpManage
             do { } while (!this.IsHandleCreated);
 
             BarValueDelegate newvalue = new BarValueDelegate(BarValue);
-            BarMaxValueDelegate tempsize = new BarMaxValueDelegate(BarMaxValue);
+            BarMaxValueDelegate maxvalue = new BarMaxValueDelegate(BarMaxValue);
             SoftwareSizeDelegate nmessage = new SoftwareSizeDelegate(SoftwareSize);
             bool isExists = Directory.Exists(System.Windows.Forms.Application.StartupPath + "\\download");
             if (!isExists)
@@ -100,7 +98,7 @@ namespace SmallCorpManage
                 return;
             }
 
-            BarDownload.Invoke(tempsize, Entity.Size);
+            BarDownload.Invoke(maxvalue, Entity.Size);
 
 
             long StartPoint = 0;
@@ -110,7 +108,7 @@ namespace SmallCorpManage
                 fs = File.OpenWrite(DownFileName);
                 StartPoint = fs.Length;
                 fs.Seek(StartPoint, SeekOrigin.Current);
-                BarDownload.Invoke(newvalue, int.Parse(fs.Length.ToString()));
+                BarDownload.Invoke(newvalue, Convert.ToInt32(fs.Length));
 
             }
             else
@@ -135,21 +133,21 @@ namespace SmallCorpManage
                 ns = request.GetResponse().GetResponseStream();               
                 byte[] nbytes = new byte[512];
                 int nReadSize = 0;
-                nReadSize = ns.Read(nbytes, 0, 512);
+                nReadSize = ns.Read(nbytes, 0, nbytes.Length);
                 DateTime timebegin = DateTime.Now;
                 while (nReadSize > 0)
                 {
                     if (backgroundWorker1.CancellationPending) return;
                     fs.Write(nbytes, 0, nReadSize);
-                    nReadSize = ns.Read(nbytes, 0, 512);
-                    BarDownload.Invoke(newvalue, int.Parse(fs.Length.ToString()));
+                    nReadSize = ns.Read(nbytes, 0, nbytes.Length);
+                    BarDownload.Invoke(newvalue, Convert.ToInt32(fs.Length));
                     //剩余时间计算=剩余文件大小/平均速度,
                     TimeSpan span = DateTime.Now.Subtract(timebegin);
-                    int span_secend = span.Seconds + span.Minutes * 60 + span.Hours * 60 * 60 + span.Days * 24 * 60 * 60;
+                    int span_seconds = span.Seconds + span.Minutes * 60 + span.Hours * 60 * 60 + span.Days * 24 * 60 * 60;
 
-                    if (span_secend != 0)
+                    if (span_seconds != 0)
                     {
-                        long useTime = (Entity.Size - fs.Length) / ((fs.Length - StartPoint) / span_secend);
+                        long useTime = (Entity.Size - fs.Length) / ((fs.Length - StartPoint) / span_seconds);
                         //时间格式化
                         string str_line;
                         if (useTime < 60)
@@ -277,7 +275,7 @@ namespace SmallCorpManage
             string fileName = Application.StartupPath + "\\download\\CheckDownLoad.xml";
             if (File.Exists(fileName))
             {
-                StreamReader sr = new StreamReader(fileName, Convert.ToBoolean(FileMode.Open));
+                StreamReader sr = new StreamReader(fileName, true);
                 string strtemp = sr.ReadToEnd();
                 sr.Close();
                 DataSet ds = new DataSet();
@@ -301,16 +299,16 @@ namespace SmallCorpManage
                 return false;
             }
         }
-        private void RunInstall(string exename, string workeurl)
+        private void RunInstall(string exename, string workingDirectory)
         {
             ProcessStartInfo info = new ProcessStartInfo();
             info.FileName = exename;
-            info.WorkingDirectory = workeurl;
+            info.WorkingDirectory = workingDirectory;
 
             try
             {
 
-                Process Install = Process.Start(info);
+                Process.Start(info);
                 Application.Exit();
             }
             catch (System.ComponentModel.Win32Exception e)
